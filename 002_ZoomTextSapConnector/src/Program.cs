@@ -1,0 +1,40 @@
+using System;
+using System.Windows.Forms;
+
+namespace ZoomTextSapConnector
+{
+    static class Program
+    {
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        [STAThread]
+        static void Main(string[] args)
+        {
+            ZtSapForm ZtSapCtld = null;
+            // Any argument makes this call a command rather than starting the form, and the
+            // process returns right after.
+            if (args.Length > 0)
+            {
+                // Command line options:
+                // 1) SayStatusBar: ask the open connector form to speak the status bar text.
+                if ((args[0] == "SayStatusBar") && (Application.OpenForms.Count > 0))
+                {
+                    ZtSapCtld = Application.OpenForms[0] as ZtSapForm;
+                    ZtSapCtld.SayStatusBar();
+                }
+                return;
+            }
+            // No command line options, start a new ZtSapForm.
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            ZtSapCtld = new ZtSapForm();
+            if (ZtSapCtld != null)
+            {
+                // The message loop starts only when CanRun passes; otherwise the process ends
+                // after any message shown in CanRun.
+                if (ZtSapCtld.CanRun()) Application.Run(ZtSapCtld);
+            }
+        }
+    }
+}
