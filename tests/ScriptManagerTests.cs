@@ -142,6 +142,21 @@ public class ScriptManagerTests : IDisposable
     }
 
     [Fact]
+    public void MovedScriptKeepsItsPlaceInTheLoadOrder()
+    {
+        Start();
+        Assert.False(Button("buttonUP").Enabled, "the first row can't move up");
+        Button("buttonDown").PerformClick();
+        Assert.Equal(new[] { "Missing.szx", "Sample.szx", "Sample.Component" }, Rows);
+        Assert.True(Button("buttonUP").Enabled);
+        Button("buttonDown").PerformClick();
+        Assert.False(Button("buttonDown").Enabled, "the last row can't move down");
+        Button("buttonUP").PerformClick();
+        Start();
+        Assert.Equal(new[] { "Missing.szx", "Sample.szx", "Sample.Component" }, Rows);
+    }
+
+    [Fact]
     public void SettingsOpensTheScriptsOwnDialog()
     {
         Start();

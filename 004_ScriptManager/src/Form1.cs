@@ -212,7 +212,7 @@ namespace ScriptManager
             checkBoxRequireAdmin.Checked = RequireAdminAccess();
             m_bUpdatingView = false;
 
-            // Disable up/down buttons until we determine the selectd item can be moved in either direction.
+            // Disable up/down buttons; with one row selected they are enabled below when it can move that way.
             buttonDown.Enabled = false;
             buttonUP.Enabled = false;
 
@@ -236,6 +236,8 @@ namespace ScriptManager
                     {
                         // Set enable/disable buttons
                         bool bChk = this.listviewScripts.Items[this.listviewScripts.SelectedIndices[0]].Checked;
+                        this.buttonUP.Enabled = this.listviewScripts.SelectedIndices[0] > 0;
+                        this.buttonDown.Enabled = this.listviewScripts.SelectedIndices[0] < this.listviewScripts.Items.Count - 1;
                         this.buttonEnable.Enabled = !bChk;
                         this.buttonDisable.Enabled = bChk;
 
@@ -328,6 +330,7 @@ namespace ScriptManager
 					ScriptData sd = (ScriptData)m_scriptConfig[listviewScripts.SelectedIndices[0]];
 					m_scriptConfig.RemoveAt(iIndex);
 					m_scriptConfig.Insert(iIndex - 1, sd);
+					m_zxInterface.ChangeLoadOrder(sd, 1);
 
 					UpdateScriptList();
 
@@ -357,6 +360,7 @@ namespace ScriptManager
 					ScriptData sd = (ScriptData)m_scriptConfig[listviewScripts.SelectedIndices[0]];
 					m_scriptConfig.RemoveAt(iIndex);
 					m_scriptConfig.Insert(iIndex + 1, sd);
+					m_zxInterface.ChangeLoadOrder(sd, -1);
 
 					UpdateScriptList();
 
