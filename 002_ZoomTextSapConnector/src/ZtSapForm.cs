@@ -276,6 +276,36 @@ namespace ZoomTextSapConnector
             }
         }
 
+        /// <summary>
+        /// Connects to SAP GUI through its ROT entry, hooks its session events and starts tracking
+        /// the sessions already open. On any failure it logs it, leaves _sapApplication null and
+        /// returns false.
+        /// </summary>
+        private bool GetSapApp()
+        {
+            try
+            {
+                object rotEntry = new SapROTWr.CSapROTWrapper().GetROTEntry("SAPGUI");
+                _sapApplication = (GuiApplication)rotEntry.GetType().InvokeMember("GetScriptingEngine", BindingFlags.InvokeMethod, null, rotEntry, null);
+                _sapApplication.CreateSession += SapCreateSession;
+                _sapApplication.DestroySession += SapDestroySession;
+                foreach (GuiConnection connection in _sapApplication.Children)
+                {
+                    foreach (GuiSession session in connection.Children)
+                    {
+                        if (!_sessions.ContainsKey(session.Id)) SapCreateSession(session);
+                    }
+                }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Log.WriteLog("GetSapApp: SAP GUI is not available: " + ex.Message);
+                _sapApplication = null;
+                return false;
+            }
+        }
+
         private void buttonConnect_Click(object sender, EventArgs e)
         {
             if (GetSapApp())
