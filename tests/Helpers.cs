@@ -11,10 +11,14 @@ static class Helpers
     /// </summary>
     public static string NewHome(string variable)
     {
-        string home = Path.Combine(Path.GetTempPath(), "tests-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(home);
+        string home = NewFolder();
         Environment.SetEnvironmentVariable(variable, home);
         return home;
+    }
+
+    public static string NewFolder()
+    {
+        return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "tests-" + Guid.NewGuid().ToString("N"))).FullName;
     }
 
     public static T Field<T>(object target, string name)
