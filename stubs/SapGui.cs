@@ -34,9 +34,8 @@ namespace SAPFEWSELib
             get
             {
                 List<string[]> lines = SapGui.ReadSessions();
-                foreach (GuiSession gone in _sessions.Where(s => !lines.Any(l => l[0] == s.Id)).ToList())
+                foreach (GuiSession gone in _sessions.Where(s => !lines.Any(l => l[0] == s.Id)))
                 {
-                    _sessions.Remove(gone);
                     if (DestroySession != null) DestroySession(gone);
                 }
                 var current = new List<GuiSession>();
