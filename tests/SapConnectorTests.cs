@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using ZoomTextSapConnector;
@@ -75,6 +77,17 @@ public class SapConnectorTests : IDisposable
         Sessions(First + "\tEasy Access\tNo changes made");
         RunProgram(new[] { "SayStatusBar" });
         Assert.Equal(new[] { "The status bar is empty.", "No changes made" }, Spoken);
+
+        Sessions(First + "\tEasy Access\tAsked by a second copy");
+        Tick();
+        using (Process second = Process.Start(new ProcessStartInfo("mono", "\"" + typeof(ZtSapForm).Assembly.Location + "\" SayStatusBar") { UseShellExecute = false }))
+            second.WaitForExit();
+        for (int i = 0; i < 50 && Spoken.Length < 4; i++)
+        {
+            Application.DoEvents();
+            Thread.Sleep(100);
+        }
+        Assert.Equal(new[] { "The status bar is empty.", "No changes made", "Asked by a second copy", "Asked by a second copy" }, Spoken);
     }
 
     static void RunProgram(string[] args)

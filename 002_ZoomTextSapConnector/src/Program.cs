@@ -23,6 +23,8 @@ namespace ZoomTextSapConnector
                     ZtSapCtld = Application.OpenForms[0] as ZtSapForm;
                     ZtSapCtld.SayStatusBar();
                 }
+                // A new process has no forms: the command goes to the copy that runs.
+                else ZtSapForm.SendToRunningCopy(args[0]);
                 return;
             }
             // No command line options, start a new ZtSapForm.

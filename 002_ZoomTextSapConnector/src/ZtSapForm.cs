@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Diagnostics.CodeAnalysis;
+using System.IO;
+using System.IO.Pipes;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -158,8 +160,18 @@ namespace ZoomTextSapConnector
                 try
                 {
                     // The mutex is not owned at creation; its existence alone marks the running
-                    // copy.
-                    _Mutex = new Mutex(false, ZoomTextSapMutexName);
+                    // copy. A copy started at the same moment may have created it first: then
+                    // createdNew is false and this copy does not run.
+                    bool createdNew;
+                    Mutex mutex = new Mutex(false, ZoomTextSapMutexName, out createdNew);
+                    if (!createdNew)
+                    {
+                        mutex.Dispose();
+                        return false;
+                    }
+                    _Mutex = mutex;
+                    // The running copy takes the commands of later copies (see SendToRunningCopy).
+                    new Thread(ListenForCommands) { IsBackground = true }.Start();
                     return true;
                 }
                 catch (Exception)
@@ -167,6 +179,51 @@ namespace ZoomTextSapConnector
                 }
             }
             return false;
+        }
+
+        /// <summary>
+        /// Passes a command to the copy that runs, through a pipe of the mutex's name. A copy
+        /// started with a command has no connector form of its own. Nothing happens when no copy
+        /// answers within a second.
+        /// </summary>
+        public static void SendToRunningCopy(string command)
+        {
+            using (NamedPipeClientStream pipe = new NamedPipeClientStream(".", ZoomTextSapMutexName, PipeDirection.Out))
+            {
+                try
+                {
+                    pipe.Connect(1000);
+                }
+                catch (TimeoutException)
+                {
+                    return;
+                }
+                using (StreamWriter writer = new StreamWriter(pipe)) writer.WriteLine(command);
+            }
+        }
+
+        /// <summary>
+        /// Runs for the life of the running copy: each command from SendToRunningCopy goes to the
+        /// connector form open in this process, on that form's thread.
+        /// </summary>
+        private static void ListenForCommands()
+        {
+            try
+            {
+                while (true)
+                {
+                    using (NamedPipeServerStream pipe = new NamedPipeServerStream(ZoomTextSapMutexName, PipeDirection.In))
+                    {
+                        pipe.WaitForConnection();
+                        ZtSapForm form = Application.OpenForms.Count > 0 ? Application.OpenForms[0] as ZtSapForm : null;
+                        if (new StreamReader(pipe).ReadLine() == "SayStatusBar" && form != null) form.BeginInvoke(new MethodInvoker(form.SayStatusBar));
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Log.WriteLog("ListenForCommands: " + ex.Message);
+            }
         }
 
         public void SayStatusBar()
