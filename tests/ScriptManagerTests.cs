@@ -93,6 +93,8 @@ public class ScriptManagerTests : IDisposable
     public void DetachUnregistersTheSelectedScript()
     {
         Start();
+        Select(1, 2);
+        Assert.False(Button("buttonDetach").Enabled, "a global script among several can't be detached");
         Select(1);
         Button("buttonDetach").PerformClick();
         Assert.DoesNotContain("Missing.szx", Scripts);

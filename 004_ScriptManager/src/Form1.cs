@@ -195,6 +195,7 @@ namespace ScriptManager
 					}
 				}
 			}
+			Form2.Dispose();
 		}
 
 		void UpdateFormView()
@@ -263,10 +264,17 @@ namespace ScriptManager
                         this.buttonDown.Enabled = false;
                         this.buttonUP.Enabled = false;
                         // With several rows selected, Enable, Disable and Detach act on each one.
-                        // Edit needs a single script.
+                        // Edit needs a single script. Global scripts can't be removed, so Detach is
+                        // offered only when none of the selected scripts is global.
                         this.buttonEnable.Enabled = true;
                         this.buttonDisable.Enabled = true;
                         this.buttonDetach.Enabled = true;
+                        foreach (ListViewItem item in this.listviewScripts.SelectedItems)
+                        {
+                            int iIndex = GetItemIndex(item.Text);
+                            if (iIndex >= 0 && m_zxInterface.ScriptIsGlobal(m_scriptConfig[iIndex] as ScriptData))
+                                this.buttonDetach.Enabled = false;
+                        }
                         this.buttonEdit.Enabled = false;
                         this.buttonSettings.Enabled = false;
                     }
@@ -328,9 +336,12 @@ namespace ScriptManager
 					// This indexes m_scriptConfig by row position, which relies on rows matching
 					// list order. [A,B,C] with B selected becomes [B,A,C].
 					ScriptData sd = (ScriptData)m_scriptConfig[listviewScripts.SelectedIndices[0]];
-					m_scriptConfig.RemoveAt(iIndex);
-					m_scriptConfig.Insert(iIndex - 1, sd);
-					m_zxInterface.ChangeLoadOrder(sd, 1);
+					// The list follows the magnifier's load order only once the move reached it.
+					if (m_zxInterface.ChangeLoadOrder(sd, 1))
+					{
+						m_scriptConfig.RemoveAt(iIndex);
+						m_scriptConfig.Insert(iIndex - 1, sd);
+					}
 
 					UpdateScriptList();
 
@@ -358,9 +369,11 @@ namespace ScriptManager
 				if( iIndex >= 0 && iIndex < m_scriptConfig.Count-1 )
 				{
 					ScriptData sd = (ScriptData)m_scriptConfig[listviewScripts.SelectedIndices[0]];
-					m_scriptConfig.RemoveAt(iIndex);
-					m_scriptConfig.Insert(iIndex + 1, sd);
-					m_zxInterface.ChangeLoadOrder(sd, -1);
+					if (m_zxInterface.ChangeLoadOrder(sd, -1))
+					{
+						m_scriptConfig.RemoveAt(iIndex);
+						m_scriptConfig.Insert(iIndex + 1, sd);
+					}
 
 					UpdateScriptList();
 
@@ -394,9 +407,9 @@ namespace ScriptManager
 					// m_scriptConfig shrinks. The name lookup finds each script's current
 					// position.
 					int iIndex = GetItemIndex(this.listviewScripts.Items[i].Text);
-					if (iIndex >= 0)
+					// A script that could not be unregistered stays in the list.
+					if (iIndex >= 0 && m_zxInterface.UnregisterScript(m_scriptConfig[iIndex] as ScriptData))
 					{
-						m_zxInterface.UnregisterScript(m_scriptConfig[iIndex] as ScriptData);
 						m_scriptConfig.RemoveAt(iIndex);
 					}
 				}

@@ -43,9 +43,14 @@ namespace ScriptManager
             System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo(strCulture);
             ComponentResourceManager resources = new ComponentResourceManager(formType);
             resources.ApplyResources(formTarget, "$this");
-            for (int i = 0; i < formTarget.Controls.Count; i++)
+            // Controls inside panels are added to the list as their parents are reached, so every
+            // control of the form gets the new culture.
+            System.Collections.Generic.List<Control> controls = new System.Collections.Generic.List<Control>();
+            foreach (Control control in formTarget.Controls) controls.Add(control);
+            for (int i = 0; i < controls.Count; i++)
             {
-                resources.ApplyResources(formTarget.Controls[i], formTarget.Controls[i].Name);
+                resources.ApplyResources(controls[i], controls[i].Name);
+                foreach (Control child in controls[i].Controls) controls.Add(child);
             }
         }
 	}

@@ -35,9 +35,10 @@ namespace ScriptManager
 					// One bad script is dropped silently so the remaining scripts still load.
 					try
 					{
-						// Create the script data item, and add it to the list.
+						// Create the script data item, and add it to the list; GetScriptData gives
+						// null for a script it can't read, which is left out.
 						scriptItem = GetScriptData( strCurrentScript );
-						arScripts.Add( scriptItem );
+						if ( scriptItem != null ) arScripts.Add( scriptItem );
 					}
 					catch
 					{
@@ -80,8 +81,7 @@ namespace ScriptManager
 			}
 			catch
 			{
-				// Callers get null here, and LoadConfiguration adds that null to the list rather
-				// than skipping it.
+				// Callers get null here, and LoadConfiguration leaves that script out of the list.
 				return null;
 			}
 		}
@@ -175,9 +175,9 @@ namespace ScriptManager
 		}
 
 		// Unregister the given script item in the ZoomText configuration.
-		public void UnregisterScript( ScriptData scriptItem )
+		public bool UnregisterScript( ScriptData scriptItem )
 		{
-
+			bool bOK = true;
 			try
 			{
 				// Create and load the ScriptConfiguration2 object.
@@ -196,8 +196,11 @@ namespace ScriptManager
 			}
 			catch
 			{
-				// Don't do anything.
+				// The script stays registered, and the caller keeps it in the list.
+				bOK = false;
 			}
+
+			return bOK;
 		}
 
 		// Enable the given script item in the ZoomText configuration.
@@ -458,13 +461,14 @@ namespace ScriptManager
 		}
 
 		// Change the lad order of the script..
-		public void ChangeLoadOrder( 
+		public bool ChangeLoadOrder( 
 			ScriptData item,	// The script in question.
 			int iPosDelta		// + to move up and - to move down.
 		)
 		{		
 			// The delta is passed through unchecked; moving past either end is left to
 			// ChangeScriptLoadOrder.
+			bool bOK = true;
 			try
 			{
 				// Create and load the ScriptConfiguration2 object.
@@ -483,8 +487,11 @@ namespace ScriptManager
 			}
 			catch
 			{
-				// Don't do anything.
+				// The order stays as it was, and the caller leaves its list as it is.
+				bOK = false;
 			}
+
+			return bOK;
 		}
 
 		// The GetScriptManager method will return a ScriptManager on
