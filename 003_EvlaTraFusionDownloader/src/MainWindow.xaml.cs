@@ -147,8 +147,10 @@ namespace EvlaTra.FusionDownloader
                 BmpBitmapEncoder enc = new BmpBitmapEncoder();
                 enc.Frames.Add(BitmapFrame.Create(bitmapImage));
                 enc.Save(outStream);
-                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(outStream);
-                return new System.Drawing.Bitmap(bitmap);
+                using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(outStream))
+                {
+                    return new System.Drawing.Bitmap(bitmap);
+                }
             }
         }
 
@@ -156,7 +158,7 @@ namespace EvlaTra.FusionDownloader
         {
             var image = new BitmapImage();
             image.BeginInit();
-            string path = "pack://application:,,/Resources/" + imageName;
+            string path = "pack://application:,,,/Resources/" + imageName;
             image.UriSource = new Uri(path);
             image.CacheOption = BitmapCacheOption.OnLoad;
 
@@ -172,6 +174,7 @@ namespace EvlaTra.FusionDownloader
                 var convertdBitmap = BitmapImage2Bitmap(imageFileSource);
 
                 var hIcon = convertdBitmap.GetHicon();
+                convertdBitmap.Dispose();
                 var icon = System.Drawing.Icon.FromHandle(hIcon);
 
                 System.Windows.Forms.ContextMenu contextMenu = new System.Windows.Forms.ContextMenu();
@@ -225,6 +228,10 @@ namespace EvlaTra.FusionDownloader
             catch (Exception ex)
             {
                 Log.Instance.WriteLog(ex, "StartDownload: restory=");
+                // A download that never started would leave the progress page waiting for ever, so
+                // the failure page follows the progress page that MainWindowLoaded shows next.
+                if (!this._downloader.IsBusy)
+                    this.Dispatcher.BeginInvoke(new Action(() => this.mainFrame.NavigationService.Navigate(new DownloadFailedPage(this))));
             }
         }
 
@@ -578,6 +585,13 @@ namespace EvlaTra.FusionDownloader
 
         private void MainWindowClosing(object sender, CancelEventArgs e)
         {
+            // The tray icon and the icon handle made for it in StartDownload go with the window.
+            if (this._notifyIcon != null)
+            {
+                IntPtr hIcon = this._notifyIcon.Icon.Handle;
+                this._notifyIcon.Dispose();
+                NativeMethods.DestroyIcon(hIcon);
+            }
             Log.Instance.Close();
         }
 
@@ -613,7 +627,7 @@ namespace EvlaTra.FusionDownloader
 
             var progressText = this.ResourceManager.GetString("TotalProgressText") ?? string.Empty;
             var totalPercentage = double.IsNaN(this._downloader.TotalPercentage()) ? 0 : this._downloader.TotalPercentage();
-            string progress = string.Format(progressText, FileDownloader.FormatSizeDecimal((int)this._downloader.TotalProgress), FileDownloader.FormatSizeDecimal((int)this._downloader.TotalSize), totalPercentage);
+            string progress = string.Format(progressText, FileDownloader.FormatSizeDecimal(this._downloader.TotalProgress), FileDownloader.FormatSizeDecimal(this._downloader.TotalSize), totalPercentage);
 
             ((ProgressPage)this._currentPage).ProgressChanged(progress, totalPercentage);
         }
@@ -633,7 +647,7 @@ namespace EvlaTra.FusionDownloader
         {
             lock (this._locker)
             {
-                this._remainingTimeCounter.Add(this._downloader.DownloadSpeed > 0 ? (int)(this._downloader.TotalSize - this._downloader.TotalProgress) / this._downloader.DownloadSpeed : 0);
+                this._remainingTimeCounter.Add(this._downloader.DownloadSpeed > 0 ? (int)((this._downloader.TotalSize - this._downloader.TotalProgress) / this._downloader.DownloadSpeed) : 0);
             }
 
             UpdateTotalProgress();

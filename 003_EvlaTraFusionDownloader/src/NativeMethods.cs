@@ -17,6 +17,10 @@ namespace EvlaTra.FusionDownloader
         [DllImport("kernel32.dll", CharSet = CharSet.Unicode)]
         internal static extern bool MoveFileEx(string lpExistingFileName,
           string lpNewFileName, MoveFileFlags dwFlags);
+
+        [DllImport("user32.dll")]
+        internal static extern bool DestroyIcon(System.IntPtr hIcon);
+
         internal enum MoveFileFlags
         {
             MOVEFILE_REPLACE_EXISTING = 0x01,
