@@ -11,7 +11,7 @@ namespace ZoomTextSapConnector
         [STAThread]
         static void Main(string[] args)
         {
-            ZtSapForm ZtSapCtld = null;
+            ZtSapForm connectorForm = null;
             // Any argument makes this call a command rather than starting the form, and the
             // process returns right after.
             if (args.Length > 0)
@@ -20,8 +20,8 @@ namespace ZoomTextSapConnector
                 // 1) SayStatusBar: ask the open connector form to speak the status bar text.
                 if ((args[0] == "SayStatusBar") && (Application.OpenForms.Count > 0))
                 {
-                    ZtSapCtld = Application.OpenForms[0] as ZtSapForm;
-                    ZtSapCtld.SayStatusBar();
+                    connectorForm = Application.OpenForms[0] as ZtSapForm;
+                    connectorForm.SayStatusBar();
                 }
                 // A new process has no forms: the command goes to the copy that runs.
                 else ZtSapForm.SendToRunningCopy(args[0]);
@@ -30,12 +30,12 @@ namespace ZoomTextSapConnector
             // No command line options, start a new ZtSapForm.
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            ZtSapCtld = new ZtSapForm();
-            if (ZtSapCtld != null)
+            connectorForm = new ZtSapForm();
+            if (connectorForm != null)
             {
                 // The message loop starts only when CanRun passes; otherwise the process ends
                 // after any message shown in CanRun.
-                if (ZtSapCtld.CanRun()) Application.Run(ZtSapCtld);
+                if (connectorForm.CanRun()) Application.Run(connectorForm);
             }
         }
     }

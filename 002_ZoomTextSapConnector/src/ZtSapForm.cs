@@ -128,8 +128,8 @@ namespace ZoomTextSapConnector
         {
             // The magnifier counts as present only while a top-level window of this class exists;
             // the title is not checked.
-            IntPtr hm = FindWindow("ZT11MainWindow", null);
-            if (hm == IntPtr.Zero)
+            IntPtr hWnd = FindWindow("ZT11MainWindow", null);
+            if (hWnd == IntPtr.Zero)
             {
                 return false;
             }
