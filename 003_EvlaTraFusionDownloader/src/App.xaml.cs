@@ -3,10 +3,6 @@ using System.Windows;
 
 namespace EvlaTra.FusionDownloader
 {
-    #region Using Directives
-
-    #endregion
-
     /// <summary>
     /// Interaction logic for App.xaml.
     /// </summary>

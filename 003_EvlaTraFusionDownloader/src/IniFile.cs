@@ -5,10 +5,6 @@ using System.Text;
 
 namespace EvlaTra.FusionDownloader
 {
-    #region Using Directives
-
-    #endregion
-
     #region INI File Class
 
     /// <summary>

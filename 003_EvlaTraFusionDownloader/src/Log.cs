@@ -73,7 +73,7 @@ namespace EvlaTra.FusionDownloader
         /// </summary>
         /// <param name="exception">Exception being handled.</param>
         /// <param name="methodName">Method the exception is caught in.</param>
-       public void WriteLog(Exception exception, string methodName)
+        public void WriteLog(Exception exception, string methodName)
         {
             if (_logFile == null)
                 _logFile = new StreamWriter(Path.Combine(GetUserAppDataPath(), LogFileName), true);

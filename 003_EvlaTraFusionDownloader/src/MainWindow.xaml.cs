@@ -78,6 +78,8 @@ namespace EvlaTra.FusionDownloader
             this._timerTimeRemaining.Enabled = false;
         }
 
+        #endregion constructors
+
         public void Dispose()
         {
             this.Dispose(true);
@@ -745,7 +747,5 @@ namespace EvlaTra.FusionDownloader
         {
             Cancel();
         }
-
-        #endregion  events
     }
 }

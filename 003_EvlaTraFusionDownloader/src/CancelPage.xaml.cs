@@ -4,10 +4,6 @@ using System.Windows.Controls;
 
 namespace EvlaTra.FusionDownloader
 {
-    #region Using Directives
-
-    #endregion
-
     #region Cancel Page Class
 
     /// <summary>
