@@ -66,7 +66,7 @@ namespace EvlaTra.FusionDownloader
 
             // Only a completed-download page switches the prompt to the update wording. Any other
             // previous page, including null, keeps the XAML text.
-            if (PreviousPage as DownloadCompletedPage != null)
+            if (PreviousPage is DownloadCompletedPage)
             {
                 var text = _mainWindow.ResourceManager.GetString("TextBlockUpdateDownloadCancelPage");
 

@@ -97,7 +97,7 @@ namespace EvlaTra.FusionDownloader
                 this._timerTimeRemaining = null;
             }
 
-            if (this._menuItemPause != null) this._menuItemDownloadProgress.Dispose();
+            if (this._menuItemDownloadProgress != null) this._menuItemDownloadProgress.Dispose();
 
             if (this._menuItemPause != null) this._menuItemPause.Dispose();
 
@@ -173,20 +173,20 @@ namespace EvlaTra.FusionDownloader
             try
             {
                 var imageFileSource = LoadImageFromResource("Files-Download-File-icon.png");
-                var convertdBitmap = BitmapImage2Bitmap(imageFileSource);
+                var convertedBitmap = BitmapImage2Bitmap(imageFileSource);
 
-                var hIcon = convertdBitmap.GetHicon();
-                convertdBitmap.Dispose();
+                var hIcon = convertedBitmap.GetHicon();
+                convertedBitmap.Dispose();
                 var icon = System.Drawing.Icon.FromHandle(hIcon);
 
                 System.Windows.Forms.ContextMenu contextMenu = new System.Windows.Forms.ContextMenu();
 
                 this._menuItemDownloadProgress = new System.Windows.Forms.MenuItem(ResourceManager.GetString("MenuItemTextDownloadProgress"));
-                this._menuItemDownloadProgress.Click += new EventHandler(MnuItemDownloadProgressOnClick);
+                this._menuItemDownloadProgress.Click += new EventHandler(MenuItemDownloadProgressOnClick);
                 contextMenu.MenuItems.Add(this._menuItemDownloadProgress);
 
                 this._menuItemPause = new System.Windows.Forms.MenuItem(ResourceManager.GetString("MenuItemTextPause"));
-                this._menuItemPause.Click += new EventHandler(this.MnuItemPauseOnClick);
+                this._menuItemPause.Click += new EventHandler(this.MenuItemPauseOnClick);
                 contextMenu.MenuItems.Add(this._menuItemPause);
 
                 this._menuItemResume = new System.Windows.Forms.MenuItem(ResourceManager.GetString("MenuItemTextDownload")) { Visible = false };
@@ -194,7 +194,7 @@ namespace EvlaTra.FusionDownloader
                 contextMenu.MenuItems.Add(this._menuItemResume);
 
                 System.Windows.Forms.MenuItem menuItemCancel = new System.Windows.Forms.MenuItem(ResourceManager.GetString("MenuItemTextCancel"));
-                menuItemCancel.Click += new EventHandler(this.MenuCancelOnClick);
+                menuItemCancel.Click += new EventHandler(this.MenuItemCancelOnClick);
                 contextMenu.MenuItems.Add(menuItemCancel);
 
                 // initialize the notify icon
@@ -258,8 +258,7 @@ namespace EvlaTra.FusionDownloader
                 if (currentPage is ProgressPage)
                 {
                     var progressPage = currentPage as ProgressPage;
-                    // buttonState x-0,check-1
-                    if (progressPage != null && progressPage.ButtonState == 0)
+                    if (progressPage != null && progressPage.ButtonState == ProgressPage.DownloadProgressButtonState.DownloadBackground)
                     {
                         // hide window
                         if ((this._downloader.IsBusy || this._downloader.IsPaused) && WindowState == WindowState.Normal)
@@ -279,8 +278,7 @@ namespace EvlaTra.FusionDownloader
                 if (currentPage is DownloadCompletedPage)
                 {
                     var downloadCompletedPage = currentPage as DownloadCompletedPage;
-                    // buttonState x-0,install-1
-                    if (downloadCompletedPage != null && downloadCompletedPage.ButtonState == 0)
+                    if (downloadCompletedPage != null && downloadCompletedPage.ButtonState == DownloadCompletedPage.DownloadCompletedButtonState.InstallNow)
                     {
                         FileInfo fileInfo = string.IsNullOrEmpty(this._targetFileName) ? null : new FileInfo(this._targetFileName);
                         if (fileInfo != null && fileInfo.Exists)
@@ -328,8 +326,7 @@ namespace EvlaTra.FusionDownloader
                 {
                     var cancelPage = currentPage as CancelPage;
 
-                    // buttonState x-0,ok-1
-                    if (cancelPage != null && cancelPage.ButtonState == 0)
+                    if (cancelPage != null && cancelPage.ButtonState == CancelPage.CancelButtonState.Yes)
                     {
                         // Stop downloading
                         this._timerTimeRemaining.Enabled = false;
@@ -514,7 +511,7 @@ namespace EvlaTra.FusionDownloader
             if (this._currentPage is ProgressPage)
             {
                 this._isVisible = IsVisible;
-                this._isPause = this._downloader.IsPaused ? true : false;
+                this._isPause = this._downloader.IsPaused;
             }
 
             var navigationService = mainFrame.NavigationService;
@@ -701,7 +698,7 @@ namespace EvlaTra.FusionDownloader
         }
 
         // for NotifyIcon
-        private void MnuItemDownloadProgressOnClick(object sender, EventArgs eventArgs)
+        private void MenuItemDownloadProgressOnClick(object sender, EventArgs eventArgs)
         {
             this.UpdateTimeRemaining();
             this.UpdateTotalProgress();
@@ -731,7 +728,7 @@ namespace EvlaTra.FusionDownloader
             this._downloader.Resume();
         }
 
-        private void MnuItemPauseOnClick(object sender, EventArgs eventArgs)
+        private void MenuItemPauseOnClick(object sender, EventArgs eventArgs)
         {
             this.Pause();
             if (WindowState == WindowState.Normal) Focus();
@@ -743,7 +740,7 @@ namespace EvlaTra.FusionDownloader
             if (WindowState == WindowState.Normal) Focus();
         }
 
-        private void MenuCancelOnClick(object sender, EventArgs eventArgs)
+        private void MenuItemCancelOnClick(object sender, EventArgs eventArgs)
         {
             Cancel();
         }
