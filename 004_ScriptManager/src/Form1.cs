@@ -95,7 +95,7 @@ namespace ScriptManager
 			}
 		}
 
-		private void	Form1_Load(object sender, System.EventArgs e)
+		private void Form1_Load(object sender, System.EventArgs e)
 		{
 			try
 			{
@@ -164,20 +164,20 @@ namespace ScriptManager
             m_bUpdatingView = false;
         }
 
-		private void	buttonAttach_Click(object sender, System.EventArgs e)
+		private void buttonAttach_Click(object sender, System.EventArgs e)
 		{
 			ScriptData newScriptItem = new ScriptData();
 
 			// Shows AttachScript dialog
-			Form Form2 = new AttachScript(newScriptItem, m_zxInterface.CurrentUICulture);
+			Form attachDialog = new AttachScript(newScriptItem, m_zxInterface.CurrentUICulture);
 			using (Graphics graph = this.CreateGraphics())
 			{
 				// Scales the dialog from 96 DPI. At 144 DPI a width of 400 becomes 600.
-				Form2.Width = (int)(Form2.Width * graph.DpiX / 96);
-				Form2.Height = (int)(Form2.Height * graph.DpiY / 96);
+				attachDialog.Width = (int)(attachDialog.Width * graph.DpiX / 96);
+				attachDialog.Height = (int)(attachDialog.Height * graph.DpiY / 96);
 			}
 			
-			if(Form2.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+			if(attachDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 			{
 				// A name already in the list is ignored silently, since every lookup is by name.
 				if(GetItemIndex(newScriptItem.Name) == -1)
@@ -195,7 +195,7 @@ namespace ScriptManager
 					}
 				}
 			}
-			Form2.Dispose();
+			attachDialog.Dispose();
 		}
 
 		void UpdateFormView()
@@ -288,7 +288,7 @@ namespace ScriptManager
         {
         }
 
-		private void		listviewScripts_ItemChecked(object sender, System.Windows.Forms.ItemCheckedEventArgs e)
+		private void listviewScripts_ItemChecked(object sender, System.Windows.Forms.ItemCheckedEventArgs e)
 		{
 			// Programmatic check changes are skipped so the script is not enabled or disabled
 			// twice.
@@ -594,7 +594,7 @@ namespace ScriptManager
 				else
 				{
 					// Extract the CLSID from the ScriptLetURL
-					String keyName = "HKEY_CLASSES_ROOT\\" + scriptItem.ProgID.ToString() + "\\CLSID";
+					String keyName = "HKEY_CLASSES_ROOT\\" + scriptItem.ProgID + "\\CLSID";
 
 					String clsidInBraces = (string) (Microsoft.Win32.Registry.GetValue(keyName, "", ""));
 
@@ -624,7 +624,7 @@ namespace ScriptManager
 					scriptItem = this.m_scriptConfig[iIndex] as ScriptData;
 			}
 
-			return	scriptItem;
+			return scriptItem;
 		}
 
 		private bool RequireAdminAccess()

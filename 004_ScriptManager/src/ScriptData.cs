@@ -85,15 +85,14 @@ namespace ScriptManager
 		{
 			if ( m_strPath != null )
 			{
-				string strPath = m_strPath;
-				int pos = strPath.LastIndexOf( '\\' );
+				int pos = m_strPath.LastIndexOf( '\\' );
 				if ( pos != -1 )
 				{
-					return strPath.Substring( pos + 1 ); // Return the portion after the last '\'
+					return m_strPath.Substring( pos + 1 ); // Return the portion after the last '\'
 				}
 				else
 				{
-					return strPath; // Return the entire string.
+					return m_strPath; // Return the entire string.
 				}
 			}
 			else if ( m_strProgID != null )

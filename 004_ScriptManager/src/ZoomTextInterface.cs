@@ -640,8 +640,8 @@ namespace ScriptManager
 		{
 			try
 			{
-				evlatra.ZoomText objZT = new evlatra.ZoomText();
 				// Only creation of the COM object is tested; the object itself is not used.
+				new evlatra.ZoomText();
 				return true;
 			}
 			catch
